@@ -54,12 +54,8 @@ namespace XML2TXT.Tests
 			return folder;
 		}
 
-		/// <summary>
-		/// ConfigSettings leaves its reader open, so the file is replaced rather than overwritten.
-		/// </summary>
 		private static void WriteConfig(string text)
 		{
-			File.Delete(AppDomain.CurrentDomain.BaseDirectory + ConfigSettings.m_ConfigFile);
 			File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + ConfigSettings.m_ConfigFile, text);
 		}
 
@@ -168,6 +164,15 @@ namespace XML2TXT.Tests
 				"%BTW% /AF=\"" + folder + "\\Other.btw\" /PrintJobName=\"Job1\" " +
 					"/D=\"<Trigger File Name>\" /C=0 /DbTextHeader=3 /R=3 /P",
 				"%END%", "\"name\"", "\"Gadget\"" }, File.ReadAllLines(xml + ".3.txt"));
+
+			// No XML declaration, a self-closing variable and a quote in a value.
+			string plain = Path.Combine(folder, "plain.xml");
+			File.WriteAllText(plain, "<labels _QUANTITY=\"4\"><label><variable name=\"A\" />" +
+				"<variable name=\"B\">say \"hi\"</variable></label></labels>");
+			Call("ProcessXMLFile", plain, "");
+
+			Assert.Equal(new string[] { "%BTW% /D=\"<Trigger File Name>\" /C=4 /DbTextHeader=3 /R=3 /P",
+				"%END%", "\"a\", \"b\"", "\"\", \"say \"\"hi\"\"\"" }, File.ReadAllLines(plain + ".1.txt"));
 		}
 
 		[Fact]
@@ -212,6 +217,7 @@ namespace XML2TXT.Tests
 			YACLAP.ArgParser parser = new YACLAP.ArgParser(new string[] { "/XML=a", "/xml=b" }, '/', '=');
 
 			Assert.Equal("b", parser["xml"].Value);
+			Assert.True(new YACLAP.ArgParser(new string[] { "/Dialogs" }, '/', '=').Exists("dialogs"));
 		}
 	}
 }

@@ -29,6 +29,8 @@ namespace XML2TXT
 
 		private void ReadConfigFile()
 		{
+			XmlTextReader reader = null;
+
 			try
 			{
 				string sConfigFile =
@@ -47,7 +49,7 @@ namespace XML2TXT
 				m_fileNames = new ArrayList();
 				m_sAdditionalCmdrScriptArgs = "";
 
-				XmlTextReader reader = new XmlTextReader(sConfigFile);
+				reader = new XmlTextReader(sConfigFile);
 
 				// Prevent possible DTD processing vulnerabilities:
 				reader.XmlResolver = null;
@@ -111,6 +113,13 @@ namespace XML2TXT
 			{
 				throw new SException("Could not read from the config file \"" +
 					m_ConfigFile + "\":\n\n");
+			}
+			finally
+			{
+				if (reader != null)
+				{
+					reader.Close();
+				}
 			}
 		}	// end ReadConfigFile
 

@@ -196,8 +196,9 @@ namespace XML2TXT
 					try
 					{
 						reader = new XmlTextReader(xmlFileName);
-						// The first node is read here and skipped by the loop. The resolver is
-						// cleared only after this read.
+						// Prevent possible DTD processing vulnerabilities:
+						reader.XmlResolver = null;
+						// The first node is read here, which opens the file, and handled by the loop.
 						reader.Read();
 					}
 					catch
@@ -206,10 +207,7 @@ namespace XML2TXT
 							xmlFileName + "\".");
 					}
 
-					// Prevent possible DTD processing vulnerabilities:
-					reader.XmlResolver = null;
-
-					while (reader.Read())
+					do
 					{
 						switch (reader.NodeType)
 						{
@@ -241,6 +239,17 @@ namespace XML2TXT
 										}
 										fieldNames = fieldNames + "\"" +
 											reader.GetAttribute("name") + "\"";
+										// A self-closing variable has no end element, so its empty
+										// value is added here.
+										if (reader.IsEmptyElement)
+										{
+											if (fieldValues.Length > 0)
+											{
+												fieldValues = fieldValues + ", ";
+											}
+											fieldValues = fieldValues + "\"\"";
+											bInVariableElement = false;
+										}
 										break;
 								}
 						
@@ -248,6 +257,7 @@ namespace XML2TXT
 
 
 							case XmlNodeType.Text:
+								// A quote in a value is doubled, as the quoted fields need.
 								if (bInVariableElement)
 								{
 									bHasValue = true;
@@ -256,7 +266,7 @@ namespace XML2TXT
 										fieldValues = fieldValues + ", ";
 									}
 									fieldValues = fieldValues + "\"" +
-										reader.Value + "\"";
+										reader.Value.Replace("\"", "\"\"") + "\"";
 								}
 								break;
 
@@ -395,7 +405,7 @@ namespace XML2TXT
 
 
 						}	// end switch (reader.NodeType)
-					}
+					} while (reader.Read());
 				}
 				catch (XmlException xe)
 				{

@@ -51,9 +51,8 @@ namespace YACLAP
 						}
 					}
 					else if (arg.Trim().IndexOf(argDelimiter.ToString()) == 0) {
-						// The check uses the trimmed argument but the substring does not, so
-						// leading spaces shift the cut.
-						parameters.Add(arg.Substring(1));
+						// Leading spaces are dropped before the delimiter is cut off.
+						parameters.Add(arg.TrimStart().Substring(1));
 					}
 				}
 	
@@ -66,8 +65,7 @@ namespace YACLAP
 						string value = string.Empty;
 		
 						// Only the name is lowercased. A delimiter at position 0 keeps the whole
-						// text as the name, and a token with no delimiter is kept unchanged in
-						// case.
+						// text as the name, as does a token with no delimiter.
 						if (delimiterAt > 0) {
 							variable = param.Substring(0, delimiterAt).ToLower();
 			
@@ -76,7 +74,7 @@ namespace YACLAP
 							}
 						}	// if (delimiterAt > 0) {
 						else {
-							variable = param;
+							variable = param.ToLower();
 						}	// if (delimiterAt > 0) {... } else {
 		
 						// Add to collection
@@ -93,8 +91,7 @@ namespace YACLAP
 		/// <param name="variable">The name of the variable to check</param>
 		/// <returns>True if the variable exists</returns>
 		public bool Exists(string variable)	{
-			// Exact, case-sensitive comparison. Stored names were lowercased only when they had a
-			// value.
+			// Exact, case-sensitive comparison against the lowercased stored names.
 			foreach(VVPair pair in this._pairs) {
 				if(pair.Variable == variable) {
 					return true;
