@@ -160,16 +160,16 @@ namespace XML2TXT
 		/// Picks the first free name of the form input.N.ext, starting at N=1. For example, with
 		/// a.xml.1.dd already present, the result is a.xml.2.dd.
 		/// </summary>
-		private static string GetTextFileName(string mXmlFileName)
+		private static string GetTextFileName(string xmlFileName)
 		{
 			int i = 1;
 			while (System.IO.File.Exists(
-				mXmlFileName + "." + i + CommandLineParams.GetExtension()) && i < Int32.MaxValue)
+				xmlFileName + "." + i + CommandLineParams.GetExtension()) && i < Int32.MaxValue)
 			{
 				i++;
 			}
 
-			return mXmlFileName + "." + i + CommandLineParams.GetExtension();
+			return xmlFileName + "." + i + CommandLineParams.GetExtension();
 		}
 
 		private static void ProcessXMLFile(string xmlFileName, string formatFolder)
