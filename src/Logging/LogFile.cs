@@ -36,7 +36,7 @@ namespace Logging
 		{
 			m_bLoggingEnabled = false;
 			m_sDelimiter = "\t";
-			m_sPathName = AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\log.txt";
+			m_sPathName = AppDomain.CurrentDomain.BaseDirectory + "\\log.txt";
 		}
 		#endregion
 
@@ -118,7 +118,7 @@ namespace Logging
 				// The time below follows the current culture.
 				string sDate = m + "/" + d + "/" + y;
 
-				string sTime = DateTime.Now.ToLongTimeString().ToString();
+				string sTime = DateTime.Now.ToLongTimeString();
 				// The index comes from the enum value, so each Severity needs a matching string in
 				// severityLevels.
 				string sWhole = sDate + m_sDelimiter + sTime + m_sDelimiter + severityLevels[(int)severity]

@@ -70,7 +70,7 @@ namespace XML2TXT
 					string lowerClParam = clParams[i].ToLower();
 
 					if (lowerClParam == ArgDelimiter.ToString() + HelpArg.ToLower() ||
-						(clParams[i].ToLower() == ArgDelimiter.ToString() + HelpArg2.ToLower()))
+						lowerClParam == ArgDelimiter.ToString() + HelpArg2.ToLower())
 					{
 						mShowHelp = true;
 						return;

@@ -34,7 +34,7 @@ namespace XML2TXT
 			try
 			{
 				string sConfigFile =
-					AppDomain.CurrentDomain.BaseDirectory.ToString() + m_ConfigFile;
+					AppDomain.CurrentDomain.BaseDirectory + m_ConfigFile;
 
 				if (!File.Exists(sConfigFile))
 					throw new SException(

@@ -95,7 +95,7 @@ namespace XML2TXT
 				string sPermMsg = "";
 				string sExceptMsg;
 				// Exact type test, so subclasses of SException count as unknown errors.
-				if (e.GetType() == (new LibCommon.SException()).GetType())
+				if (e.GetType() == typeof(LibCommon.SException))
 				{
 					sExceptMsg = e.Message;
     			}
