@@ -109,10 +109,10 @@ namespace XML2TXT
 					}
 				}
 			}
-			catch (System.Exception se)
+			catch (System.Exception e)
 			{
 				throw new LibCommon.SException("Command line could not be parsed. " +
-					HelpTip + " Exception information: " + se.Message);
+					HelpTip + " Exception information: " + e.Message);
 			}
 		}	// end Parse()
 		

@@ -194,11 +194,11 @@ namespace XML2TXT
 					fn = Path.ChangeExtension(fn, ".btw");
 				}
 			}
-			catch (System.Exception se)
+			catch (System.Exception e)
 			{
 				Logging.LogFile.WriteEntry(Logging.LogFile.Severity.Warning,
 					"Problem while mapping format name \"fmtName\" to a file name. " + 
-					"Details: " + se.Message);
+					"Details: " + e.Message);
 			}
 
 			return fn;
