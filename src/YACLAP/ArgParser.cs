@@ -56,7 +56,7 @@ namespace YACLAP
 					}
 				}
 	
-				// Step II: Parse all parameteres and add to the collection
+				// Parse all parameters and add to the collection
 				foreach (string param in parameters) {					
 					if (param.Length > 0)	{
 						int delimiterAt = param.IndexOf(valueDelimiter.ToString());
