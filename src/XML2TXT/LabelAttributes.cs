@@ -125,22 +125,22 @@ namespace XML2TXT
 
 		public string GetCurrentPrinterName()
 		{
-			string fmtPrinterName = (currentValues.GetPrinterName().Length == 0 ?
+			string printerName = (currentValues.GetPrinterName().Length == 0 ?
 				defaultValues.GetPrinterName() :
 				currentValues.GetPrinterName());
-			if (fmtPrinterName.ToLower() == "default")
-				fmtPrinterName = "";
-			return fmtPrinterName;
+			if (printerName.ToLower() == "default")
+				printerName = "";
+			return printerName;
 		}
 
 		public string GetCurrentJobName()
 		{
-			string fmtJobName = (currentValues.GetJobName().Length == 0 ?
+			string jobName = (currentValues.GetJobName().Length == 0 ?
 				defaultValues.GetJobName() :
 				currentValues.GetJobName());
-			if (fmtJobName.ToLower() == "default")
-				fmtJobName = "";
-			return fmtJobName;
+			if (jobName.ToLower() == "default")
+				jobName = "";
+			return jobName;
 		}
 
 		/// <summary>
